@@ -17,9 +17,11 @@ class Program
         while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
         {
             string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            if (words.Length == 4 && words[0] == "drag")
+            int slot, col, row;
+            if (words.Length == 4 && words[0] == "drag" && int.TryParse(words[1], out slot) && slot >= 0 && slot < 3
+                && int.TryParse(words[2], out col) && int.TryParse(words[3], out row))
             {
-                Scene.Drag(int.Parse(words[1]), int.Parse(words[2]), int.Parse(words[3]));
+                Scene.Drag(slot, col, row);
             }
             else if (words.Length == 1 && words[0] == "restart" && panel.finishPanel.activeSelf)
             {
