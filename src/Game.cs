@@ -232,9 +232,9 @@ public class Game : MonoBehaviour
             // coordinates are redirected by InsertDot, and rolls that fail leave fewer dots.
             for (int i = 0; i < (cellSizeX * cellSizeY) * 3.5f / 5.0f; i++)
             {
-                int fillYTemp = Random.Range(0, cellSizeX);
-                int fillXTemp = Random.Range(0, cellSizeY);
-                InsertDot(fillYTemp, fillXTemp, new List<Dot>());
+                int fillXTemp = Random.Range(0, cellSizeX);
+                int fillYTemp = Random.Range(0, cellSizeY);
+                InsertDot(fillXTemp, fillYTemp, new List<Dot>());
             }
 
             UpdateWaitDot();
@@ -251,9 +251,9 @@ public class Game : MonoBehaviour
     {
         for (int i = 0; i < addNum; i++)
         {
-            int fillYTemp = Random.Range(0, cellSizeX);
-            int fillXTemp = Random.Range(0, cellSizeY);
-            InsertDot(fillYTemp, fillXTemp, new List<Dot>(), false);
+            int fillXTemp = Random.Range(0, cellSizeX);
+            int fillYTemp = Random.Range(0, cellSizeY);
+            InsertDot(fillXTemp, fillYTemp, new List<Dot>(), false);
         }
     }
 
