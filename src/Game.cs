@@ -576,7 +576,7 @@ public class Game : MonoBehaviour
                 waitsParent,
                 1, 0,
                 waitDotsPos[1],
-                2 * 1);
+                2);
             waitDots[1].UpdatePos();
             waitDots[1].PlayBornScale();
 
@@ -585,7 +585,7 @@ public class Game : MonoBehaviour
                 waitsParent,
                 2, 0,
                 waitDotsPos[2],
-                2 * 2 + 1);
+                5);
             waitDots[2].UpdatePos();
             waitDots[2].PlayBornScale();
 
@@ -608,7 +608,7 @@ public class Game : MonoBehaviour
                         dotsParent,
                         xTemp, yTemp,
                         zeroPos + new Vector2(xTemp, yTemp) * cellWidth,
-                        2 * 2);
+                        4);
                 }
                 else if (i == 1)
                 {
@@ -617,7 +617,7 @@ public class Game : MonoBehaviour
                         dotsParent,
                         xTemp, yTemp,
                         zeroPos + new Vector2(xTemp, yTemp) * cellWidth,
-                        2 * 3);
+                        6);
                 }
                 else
                 {
@@ -644,7 +644,7 @@ public class Game : MonoBehaviour
                 waitsParent,
                 2, 0,
                 waitDotsPos[2],
-                2 * 2 + 1);
+                5);
             waitDots[2].UpdatePos();
             guideCacheDot.Add(waitDots[2]);
 
@@ -657,7 +657,7 @@ public class Game : MonoBehaviour
                 dotsParent,
                 xTemp, yTemp,
                 zeroPos + new Vector2(xTemp, yTemp) * cellWidth,
-                2 * 2 + 1);
+                5);
             dots[xTemp][yTemp].UpdatePos();
             guideCacheDot.Add(dots[xTemp][yTemp]);
 
