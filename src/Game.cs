@@ -127,13 +127,13 @@ public class Game : MonoBehaviour
         }
 
         
-        float wDivideTemp = canvasSize.x * (1 - offset.x) / 3;
+        float wDivideTemp = canvasSize.x * (1 - offset.x) / MaxWaitNum;
         // Tray slots are spaced a third of the usable width apart, centred on slot 1.
-        float hTemp2 = waitsParent.sizeDelta.y * 0.5f - (canvasSize.y - gridRect.y) * 0.5f * 0.5f ;    
+        float waitPosYTemp = waitsParent.sizeDelta.y * 0.5f - (canvasSize.y - gridRect.y) * 0.5f * 0.5f ;    
         for (int i = 0; i < waitDots.Length; i++)
         {
             waitDots[i] = null;
-            waitDotsPos[i] = new Vector2((i - 1) * wDivideTemp + 0.0f, hTemp2);        
+            waitDotsPos[i] = new Vector2((i - 1) * wDivideTemp, waitPosYTemp);        
         }
 
         
