@@ -140,10 +140,9 @@ public class Game : MonoBehaviour
         FillBaseDots();
 
         
-        GameUser userTemp = GameUser.Instance;
         // Guide steps 0 to 5 run the scripted tutorial; step 6 and above means the tutorial is
         // done.
-        isGuide = userTemp.guideStep < 6;                               
+        isGuide = GameUser.Instance.guideStep < 6;                               
         if (isGuide)
         {
             CancelInvoke("GuideFill");
