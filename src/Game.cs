@@ -1051,11 +1051,11 @@ public class Game : MonoBehaviour
             calDots.Clear();
             Invoke("CheckEnd", 0.7f);
             
-            // Calls DelayNgs when targetScore + 1 is a multiple of gameAdDivisor; a divisor of
-            // zero would throw here.
+            // Calls DelayInterstitial when targetScore + 1 is a multiple of gameAdDivisor; a divisor
+            // of zero would throw here.
             if ((UIManager.selfInstance.gamePanel.targetScore + 1) % UIManager.selfInstance.VAinstance.gameAdDivisor == 0)
             {
-                UIManager.selfInstance.gamePanel.DelayNgs(0.1f);
+                UIManager.selfInstance.gamePanel.DelayInterstitial(0.1f);
             }
         }
         else

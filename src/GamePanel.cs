@@ -42,12 +42,12 @@ public class GamePanel : MonoBehaviour
         scoreText.text = targetScore.ToString();
     }
 
-    public void DelayNgs(float delay)
+    public void DelayInterstitial(float delay)
     {
-        Invoke("ShowNgs", delay);
+        Invoke("ShowInterstitial", delay);
     }
 
-    void ShowNgs()
+    void ShowInterstitial()
     {
         UIManager.selfInstance.VAinstance.ShowInterstitial();
     }
